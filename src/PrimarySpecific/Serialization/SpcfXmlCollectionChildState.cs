@@ -35,7 +35,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			mRootNode = rootNode;
 			if (!HasLinkHref())
 			{
-				SpcfList<SpcfClass> parameters = SpcfArrayList<object>.CreateInstance<SpcfClass>();
+				SpcfArrayList<SpcfClass> parameters = SpcfArrayList<object>.CreateInstance<SpcfClass>();
 				mCollectionType = GetTypeFromUri(parameters);
 
 				if (parameters == null || parameters.Size != 1)

@@ -1,7 +1,6 @@
 using Intuit.Spc.Foundations.Portability.Annotations.Serialization;
 using Intuit.Spc.Foundations.Portability.Collections;
 using Intuit.Spc.Foundations.Portability.Reflect;
-using Intuit.Spc.Foundations.Portability.Serialization;
 using Intuit.Spc.Foundations.Primary.Xml;
 using Intuit.Spc.Foundations.Primary.Serialization;
 
