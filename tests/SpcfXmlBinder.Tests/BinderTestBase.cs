@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Intuit.Spc.Foundations.Portability.Reflect;
 using Intuit.Spc.Foundations.Primary.Serialization;
 using Intuit.Spc.Foundations.Primary.Xml;
 
@@ -28,12 +29,22 @@ namespace SpcfXmlBinder.Tests
         }
 
         /// <summary>
-        /// Writes obj with one binder and reads it back with a new one.
+        /// Writes obj with one binder and reads it back with a new one, giving the root class
+        /// when withClass is true.
         /// </summary>
-        protected T RoundTrip<T>(T obj)
+        protected T RoundTrip<T>(T obj, bool withClass = false)
         {
-            Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder.CreateInstance().Serialize(Writer(), obj);
-            return (T)Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder.CreateInstance().Deserialize(Reader(), (ISpcfResolver)null);
+            Binder().Serialize(Writer(), obj);
+            if (withClass)
+            {
+                return (T)Binder().Deserialize(Reader(), SpcfClass.CreateInstance(obj.GetType()), (ISpcfResolver)null);
+            }
+            return (T)Binder().Deserialize(Reader(), (ISpcfResolver)null);
+        }
+
+        protected static Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder Binder()
+        {
+            return Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder.CreateInstance();
         }
 
         public void Dispose()

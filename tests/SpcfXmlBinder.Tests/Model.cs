@@ -17,3 +17,146 @@ namespace SpcfXmlBinder.Tests
         public Address Home { get; set; }
     }
 }
+
+namespace SpcfXmlBinder.Tests
+{
+    using System;
+    using Intuit.Spc.Foundations.Portability;
+    using Intuit.Spc.Foundations.Portability.Annotations.Serialization;
+    using Intuit.Spc.Foundations.Portability.Collections;
+    using Intuit.Spc.Foundations.Portability.Util;
+
+    public class AllPrimitives
+    {
+        public string Text { get; set; }
+        public int Int { get; set; }
+        public long Long { get; set; }
+        public short Short { get; set; }
+        public byte Byte { get; set; }
+        public float Float { get; set; }
+        public double Double { get; set; }
+        public bool Bool { get; set; }
+        public char Char { get; set; }
+        public Color Color { get; set; }
+        public SpcfCalendar When { get; set; }
+        public SpcfUniqueId Id { get; set; }
+        public string Missing { get; set; }
+        public Address NoAddress { get; set; }
+        [SpcfXmlBinderExcludeElement]
+        public string Secret { get; set; }
+    }
+
+    public abstract class Shape
+    {
+        public string Label { get; set; }
+    }
+
+    public class Circle : Shape
+    {
+        public double Radius { get; set; }
+    }
+
+    public class Square : Shape
+    {
+        public int Side { get; set; }
+    }
+
+    public class SpcfWidget : Shape
+    {
+        public int Parts { get; set; }
+    }
+
+    public interface IPet
+    {
+        string Name { get; set; }
+    }
+
+    public class Dog : IPet
+    {
+        public string Name { get; set; }
+        public bool Barks { get; set; }
+    }
+
+    public class Animal
+    {
+        public string Name { get; set; }
+    }
+
+    public class Cat : Animal
+    {
+        public int Lives { get; set; }
+    }
+
+    public class Entity
+    {
+        public string Key { get; private set; }
+
+        public void AssignKey(string key)
+        {
+            Key = key;
+        }
+    }
+
+    public class Customer : Entity
+    {
+        public string Name { get; set; }
+    }
+
+    public class Zoo
+    {
+        public Shape Shape { get; set; }
+        public IPet Pet { get; set; }
+        public Animal Animal { get; set; }
+        public Customer Keeper { get; set; }
+    }
+
+    public class Arrays
+    {
+        public int[] Numbers { get; set; }
+        public Address[] Addresses { get; set; }
+        public Shape[] Shapes { get; set; }
+    }
+
+    public class Collections
+    {
+        public SpcfArrayList<int> Ints { get; set; }
+        public SpcfArrayList<Address> Addresses { get; set; }
+        public SpcfHashMap<string, int> Counts { get; set; }
+        public SpcfHashMap<string, Address> Places { get; set; }
+        public Shape Widget { get; set; }
+    }
+
+    public class Values
+    {
+        public Color[] Colors { get; set; }
+        public SpcfCalendar[] Dates { get; set; }
+        public SpcfUniqueId[] Ids { get; set; }
+        public SpcfArrayList<Color> ColorList { get; set; }
+        public SpcfArrayList<SpcfCalendar> DateList { get; set; }
+        public SpcfArrayList<SpcfUniqueId> IdList { get; set; }
+        public SpcfHashMap<Color, SpcfCalendar> DateByColor { get; set; }
+        public SpcfHashMap<string, SpcfUniqueId> IdByName { get; set; }
+    }
+
+    public static class Make
+    {
+        public static SpcfArrayList<T> List<T>(params T[] items)
+        {
+            SpcfArrayList<T> list = SpcfArrayList<object>.CreateInstance<T>();
+            foreach (T item in items)
+            {
+                list.Add(item);
+            }
+            return list;
+        }
+
+        public static SpcfHashMap<K, V> Map<K, V>(K key, V value)
+        {
+            SpcfHashMap<K, V> map = SpcfHashMap<object, object>.CreateInstance<K, V>();
+            map.Add(key, value);
+            return map;
+        }
+
+        public static SpcfCalendar When = SpcfCalendar.CreateInstance(new DateTime(2026, 12, 14, 10, 30, 15, DateTimeKind.Utc).AddTicks(1234567));
+    }
+}

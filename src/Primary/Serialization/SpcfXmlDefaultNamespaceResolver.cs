@@ -89,9 +89,10 @@ namespace Intuit.Spc.Foundations.Primary.Serialization
 		if (SpcfSystem.IsJavaPlatform())
 		{
 		  String uri = EncodeClassNameToUri(classType, genericParameters);
-		  return new SpcfXmlNamespace(classType.SimpleName, uri);
+		  return new SpcfXmlNamespace("ns" + classType.SimpleName, uri);
 		}
-		return new SpcfXmlNamespace(classType.SimpleName, SpcfClass.GetTypeAssemblyQualifiedName(classType.EncapsulatedType));
+		// The prefix never begins with "Spcf": an xmlns:Spcf declaration marks injected data.
+		return new SpcfXmlNamespace("ns" + classType.SimpleName, SpcfClass.GetTypeAssemblyQualifiedName(classType.EncapsulatedType));
 	  }
 
 	  /// <summary>

@@ -57,7 +57,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		  mClassType = Context.NamespaceResolver.Resolve(new SpcfXmlNamespace(prefix, uri));
 		}
 
-		if (!SpcfXmlBinderUtilities.IsCollection(mClassType) || SpcfXmlBinderUtilities.IsMap(mClassType))
+		if (SpcfXmlBinderUtilities.IsMap(mClassType))
+		{
+		  Context.PushState(new SpcfXmlMapChildState(name, Object, this, Context, null, uri, qName, attributes, true));
+		}
+		else if (!SpcfXmlBinderUtilities.IsCollection(mClassType))
 		{
 		  Context.PushState(new SpcfXmlDocumentState(name, Object, this, mClassType, Context, uri, qName, attributes));
 		}

@@ -92,8 +92,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		/// <returns>true if the specified type is a primitive.</returns>
 		public static bool IsPrimitiveType(SpcfClass classType)
 		{
-			// The type checks include enums and char even though the summary does not list them;
-			// GetPrimitiveName has no entry for enums and throws for them.
+			// The type checks include enums and char even though the summary does not list them.
 			return (classType.IsPrimitive() || classType.IsEnum() 
 			                                || classType.Equals(typeof (int))
 			                                || classType.Equals(typeof (float))
@@ -226,8 +225,12 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				return "char";
 			}
 
-			// Calendar, unique-id, enum and String subclass types pass IsPrimitive but reach this
-			// throw.
+			// Calendar, unique-id, enum and the other primitive types are named after their class.
+			if (IsPrimitive(primitiveType))
+			{
+				return primitiveType.SimpleName;
+			}
+
 			throw new SpcfIllegalArgumentException("No primitive name found for type: " + primitiveType.ToString());
 		}
 		

@@ -18,6 +18,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
 		internal SpcfClass mValueTypeParameterType = null;
 
+		private bool mRootNode;
+
 		/// <summary>
 		/// Key and value types come from the element's namespace URI; exactly two are needed, or
 		/// construction throws.
@@ -25,10 +27,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		public SpcfXmlMapChildState(string name, object obj, SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
             SpcfProperty propertyType, string parentUri, string parentQName,
-            SpcfList<SpcfXmlAttribute> parentAttributes) :
+            SpcfList<SpcfXmlAttribute> parentAttributes, bool rootNode) :
             base(name, obj, parent, context, propertyType, parentUri, parentQName,
             parentAttributes)
         {
+            mRootNode = rootNode;
             // Linked maps skip type discovery; HandleEnd resolves them through the href instead.
             if (!HasLinkHref())
             {
@@ -82,7 +85,12 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
 			SpcfXmlNodeState state = null;
 
-			SpcfXmlBinderResolve binderResolveAnnotationInstance = XmlBinderResolveAnnotation;
+			// The root map has no owning property, so it has no resolve annotation to pass down.
+			SpcfXmlBinderResolve binderResolveAnnotationInstance = null;
+			if (!mRootNode)
+			{
+				binderResolveAnnotationInstance = XmlBinderResolveAnnotation;
+			}
 			bool isPrimitive = SpcfXmlBinderUtilities.IsPrimitive(classType);
 			if (isPrimitive)
 			{
@@ -117,9 +125,18 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				SpcfXmlBinderUtilitiesNT.AddItemsToMap(map, ListOfPairs,
 						this.mKeyTypeParameterType,	this.mValueTypeParameterType);
 			}
-			// The map is assigned only after all pairs are added.
-			Property.SetValue(Object, map);
-			this.Context.PopState();
+			// The map is assigned only after all pairs are added; the root map pops itself and
+			// pushes an end state that carries the finished map up.
+			if (!mRootNode)
+			{
+				Property.SetValue(Object, map);
+				this.Context.PopState();
+			}
+			else
+			{
+				this.Context.PopState();
+				this.Context.PushState(new SpcfXmlEndState(Name, map, Parent, Context, Uri, QName, Attributes));
+			}
 		}
 
 		/// <summary>

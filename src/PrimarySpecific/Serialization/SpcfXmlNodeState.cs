@@ -69,7 +69,7 @@ public abstract class SpcfXmlNodeState : ISpcfXmlNodeState {
       childNode = new SpcfXmlPrimitiveChildState(name, Object, this, Context, property, uri, qName, attributes);
     }
     else if(SpcfXmlBinderUtilities.IsMap(propertyType)) {
-      childNode = new SpcfXmlMapChildState(name, Object, this, Context, property, uri, qName, attributes);
+      childNode = new SpcfXmlMapChildState(name, Object, this, Context, property, uri, qName, attributes, false);
     }
     else if(SpcfXmlBinderUtilities.IsCollection(propertyType)) {
       childNode = new SpcfXmlCollectionChildState(name, Object, this, Context, property, uri, qName, attributes, false);

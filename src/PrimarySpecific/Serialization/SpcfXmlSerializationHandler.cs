@@ -74,10 +74,14 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
             if (atRoot)
             {
-                // A root list or set is written by SerializeCollection, which opens and closes its
-                // own element, so returning here avoids a second end element. Maps fall through
-                // and get the normal root element.
-                if (SpcfXmlBinderUtilities.IsCollection(classType) && !SpcfXmlBinderUtilities.IsMap(classType))
+                // A root map, list or set is written by SerializeMap or SerializeCollection, which
+                // open and close their own element, so returning here avoids a second end element.
+                if (SpcfXmlBinderUtilities.IsMap(classType))
+                {
+                    SerializeMap(writer, obj, classType, property, atRoot);
+                    return;
+                }
+                if (SpcfXmlBinderUtilities.IsCollection(classType))
                 {
                     SerializeCollection(writer, obj, classType, property, atRoot);
                     return;
@@ -745,8 +749,17 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			{
 				for (int i = 0; i < arrayElementCount; i++)
 				{
-					SerializeImpl(writer, SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i), 
-						entryType, property, false);
+					// An abstract element type cannot be built back, so each element carries its
+					// own type, as a collection element does.
+					if (entryType.IsAbstract())
+					{
+						SerializeCollectionElement(writer, SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i), entryType);
+					}
+					else
+					{
+						SerializeImpl(writer, SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i), 
+							entryType, property, false);
+					}
 				}
 			}
 		}
