@@ -4,7 +4,7 @@ using Intuit.Spc.Foundations.Portability.Reflect;
 using Intuit.Spc.Foundations.Primary.Serialization;
 using Intuit.Spc.Foundations.Primary.Xml;
 
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     /// <summary>
     /// Gives each test its own file, written by one binder and read back by another.
@@ -42,9 +42,9 @@ namespace SpcfXmlBinder.Tests
             return (T)Binder().Deserialize(Reader(), (ISpcfResolver)null);
         }
 
-        protected static Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder Binder()
+        protected static SpcfXmlBinder Binder()
         {
-            return Intuit.Spc.Foundations.Primary.Serialization.SpcfXmlBinder.CreateInstance();
+            return SpcfXmlBinder.CreateInstance();
         }
 
         public void Dispose()

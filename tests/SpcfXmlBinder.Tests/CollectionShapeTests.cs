@@ -3,7 +3,7 @@ using Intuit.Spc.Foundations.Portability.Collections;
 using Intuit.Spc.Foundations.Portability.Util;
 using Xunit;
 
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     public class CollectionShapeTests : BinderTestBase
     {

@@ -1,6 +1,6 @@
 using Xunit;
 
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     public class FirstRoundTripTest : BinderTestBase
     {

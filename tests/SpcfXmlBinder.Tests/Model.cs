@@ -1,4 +1,4 @@
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     public enum Color { Red, Green, Blue }
 
@@ -18,7 +18,7 @@ namespace SpcfXmlBinder.Tests
     }
 }
 
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     using System;
     using Intuit.Spc.Foundations.Portability;
@@ -158,5 +158,90 @@ namespace SpcfXmlBinder.Tests
         }
 
         public static SpcfCalendar When = SpcfCalendar.CreateInstance(new DateTime(2026, 12, 14, 10, 30, 15, DateTimeKind.Utc).AddTicks(1234567));
+    }
+}
+
+namespace BinderTests
+{
+    using System.Collections.Generic;
+    using Intuit.Spc.Foundations.Portability.Annotations.Serialization;
+    using Intuit.Spc.Foundations.Portability.Collections;
+    using Intuit.Spc.Foundations.Portability.Reflect;
+    using Intuit.Spc.Foundations.Primary.Serialization;
+
+    public class Graph
+    {
+        public Address First { get; set; }
+        public Address Second { get; set; }
+        public Address[] All { get; set; }
+        public Address Single { get; set; }
+    }
+
+    public class Prefilled
+    {
+        public Address Home { get; set; } = new Address();
+        public Address Work { get; set; } = new Address();
+    }
+
+    public class Product
+    {
+        public string Code { get; set; }
+    }
+
+    public class Order
+    {
+        [SpcfXmlBinderResolve]
+        public Product Item { get; set; }
+        [SpcfXmlBinderResolve]
+        public Product Again { get; set; }
+    }
+
+    public class Shop
+    {
+        public Product Featured { get; set; }
+        public Product[] Shelf { get; set; }
+        public SpcfArrayList<Product> Basket { get; set; }
+        public SpcfHashMap<string, Product> ByName { get; set; }
+    }
+
+    /// <summary>
+    /// Products known by code: the caller's side of ISpcfResolver and ISpcfLinkResolver.
+    /// </summary>
+    public class Catalog : ISpcfResolver, ISpcfLinkResolver
+    {
+        public readonly Dictionary<string, Product> Products = new Dictionary<string, Product>();
+
+        public Product Add(string code)
+        {
+            Product product = new Product { Code = code };
+            Products[code] = product;
+            return product;
+        }
+
+        public string GetObjectIdentity(object o, SpcfClass type, SpcfXmlBinderResolve annotation)
+        {
+            return ((Product)o).Code;
+        }
+
+        public object ResolveIdentity(string identity, SpcfClass type, SpcfXmlBinderResolve annotation)
+        {
+            return Products[identity];
+        }
+
+        public string Resolve(object o)
+        {
+            Product product = o as Product;
+            return product == null ? null : "/products/" + product.Code;
+        }
+
+        public object Resolve(string xlink)
+        {
+            return Products[xlink.Substring("/products/".Length)];
+        }
+
+        public object Resolve(string xlink, ISpcfObjectResolver objectResolver)
+        {
+            return Resolve(xlink);
+        }
     }
 }

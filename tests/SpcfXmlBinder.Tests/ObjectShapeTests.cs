@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Intuit.Spc.Foundations.Portability;
 using Xunit;
 
-namespace SpcfXmlBinder.Tests
+namespace BinderTests
 {
     public class ObjectShapeTests : BinderTestBase
     {

@@ -59,8 +59,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                         mBuilder.Append(attribute.Name);
                         mBuilder.Append("=");
                         mBuilder.Append("\"");
-                        // Attribute values and content are appended as received.
-                        mBuilder.Append(attribute.Value);
+                        // Attribute values and content arrive unescaped, so they are escaped again.
+                        mBuilder.Append(System.Security.SecurityElement.Escape(attribute.Value));
                         mBuilder.Append("\"");
                     }
                 }
@@ -70,7 +70,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
         public override void HandleContent(string content)
         {
-            mBuilder.Append(content);
+            mBuilder.Append(System.Security.SecurityElement.Escape(content));
         }
 
         public override void HandleEnd(string uri, string name, string qName)

@@ -66,10 +66,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                     }
 
                     // The reused object is changed in place by its children, so HandleEnd does not
-                    // assign it again.
+                    // assign it again, unless ExistingObject swapped in the instance already
+                    // registered under the element's objRef id.
                     if(usedExistingPropertyObject) {
                         this.ExistingObject = existingPropertyObject;
-                        usedExistingObject = true;
+                        usedExistingObject = this.Object == existingPropertyObject;
                     }
                 }
                 else
