@@ -245,3 +245,84 @@ namespace BinderTests
         }
     }
 }
+
+namespace BinderTests
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using Intuit.Spc.Foundations.Portability.Collections;
+    using Intuit.Spc.Foundations.Portability.Reflect;
+
+    /// <summary>
+    /// The caller's side of the deprecated tagged value list API.
+    /// </summary>
+    public interface ISpcfTaggedValueDataList<V, TV> : IEnumerable<TV>, ISpcfParameterizedType
+    {
+        void Add(TV taggedValue);
+    }
+
+    public class TaggedValue<V>
+    {
+        private List<string> mTags = new List<string>();
+
+        public V Value { get; set; }
+        public bool DefaultValue { get; set; }
+
+        public string TagString
+        {
+            get { return string.Join(",", mTags); }
+            set { mTags = new List<string>(value.Split(',')); }
+        }
+
+        public void AddTag(string tag)
+        {
+            if (tag.Length > 0)
+            {
+                mTags.Add(tag);
+            }
+        }
+    }
+
+    public class NotedValue : TaggedValue<int>
+    {
+        public string Note { get; set; }
+    }
+
+    public class TaggedList<V, TV> : ISpcfTaggedValueDataList<V, TV>
+    {
+        private List<TV> mItems = new List<TV>();
+        private SpcfClass[] mTypeParams = new SpcfClass[] { SpcfClass.CreateInstance(typeof(V)), SpcfClass.CreateInstance(typeof(TV)) };
+
+        public void Add(TV taggedValue)
+        {
+            mItems.Add(taggedValue);
+        }
+
+        public TV GetItem(int index)
+        {
+            return mItems[index];
+        }
+
+        public IEnumerator<TV> GetEnumerator()
+        {
+            return mItems.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        SpcfClass[] ISpcfParameterizedType.TypeParams
+        {
+            get { return mTypeParams; }
+            set { mTypeParams = value; }
+        }
+    }
+
+    public class TaggedHolder
+    {
+        public TaggedList<string, TaggedValue<string>> Prices { get; set; }
+        public TaggedList<int, NotedValue> Noted { get; set; }
+    }
+}

@@ -8,7 +8,8 @@ namespace Intuit.Spc.Foundations.Primary.Xml
 {
     /// <summary>
     /// Parses an XML document and hands it, part by part, to Settings.ContentHandler. The text
-    /// between an element's children is handed on only when it is more than white space.
+    /// between an element's children is handed on only when it is more than white space; an
+    /// element with no children and an end tag of its own hands on its text even when empty.
     /// </summary>
     public abstract class SpcfXmlReader
     {
@@ -89,7 +90,7 @@ namespace Intuit.Spc.Foundations.Primary.Xml
         {
             string value = text.ToString();
             text.Length = 0;
-            if (value.Length > 0 && (inLeaf || value.Trim(' ', '\t', '\r', '\n').Length > 0))
+            if (inLeaf || value.Trim(' ', '\t', '\r', '\n').Length > 0)
             {
                 handler.ElementValue(value);
             }

@@ -61,6 +61,10 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		{
 		  Context.PushState(new SpcfXmlMapChildState(name, Object, this, Context, null, uri, qName, attributes, true));
 		}
+		else if (SpcfXmlBinderUtilities.IsTaggedList(mClassType))
+		{
+		  Context.PushState(new SpcfXmlTaggedListChildState(name, Object, this, Context, null, uri, qName, attributes, true));
+		}
 		else if (!SpcfXmlBinderUtilities.IsCollection(mClassType))
 		{
 		  Context.PushState(new SpcfXmlDocumentState(name, Object, this, mClassType, Context, uri, qName, attributes));

@@ -357,8 +357,8 @@ public class SpcfXmlTaggedListChildState : SpcfXmlTaggedListBaseChildState {
       //Strong assumption that we will have something of the form: AssociationList<String, TaggedValue<String,String>> or AssociationList<String,TaggedValue<String, CustomInvoice>>
       //Process the type parameters here at the beginning and informatoin for the children if not of primitive type
       if (!HasLinkHref()) {
-        // A linked tagged list skips type discovery, so the three type fields stay null and are
-        // only needed on the non-link path in HandleEnd.
+        // A linked tagged list skips type discovery and the property count, so the three type
+        // fields stay null and are only needed on the non-link path in HandleEnd.
         SpcfArrayList<SpcfClass> typeParams = SpcfArrayList<object>.CreateInstance<SpcfClass>();
         mCollectionType = GetTypeFromUri(typeParams);
         // The URI must carry exactly two type parameters: the first is the value type and the
@@ -368,10 +368,8 @@ public class SpcfXmlTaggedListChildState : SpcfXmlTaggedListBaseChildState {
         }
         mTaggedValueType = typeParams.GetItem(1);
         mGenericParameterType = typeParams.GetItem(0);
+        mTotalPropertyCount = GetPropertyCount(mTaggedValueType);
       }
-
-      // This runs even for a linked list, where mTaggedValueType is still null.
-      mTotalPropertyCount = GetPropertyCount(mTaggedValueType);
   }
 
   /// <summary/>

@@ -74,11 +74,17 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
             if (atRoot)
             {
-                // A root map, list or set is written by SerializeMap or SerializeCollection, which
-                // open and close their own element, so returning here avoids a second end element.
+                // A root map, list, set or tagged list is written by SerializeMap,
+                // SerializeCollection or SerializeTaggedValueList, which open and close their own
+                // element, so returning here avoids a second end element.
                 if (SpcfXmlBinderUtilities.IsMap(classType))
                 {
                     SerializeMap(writer, obj, classType, property, atRoot);
+                    return;
+                }
+                if (SpcfXmlBinderUtilities.IsTaggedList(classType))
+                {
+                    SerializeTaggedValueList(writer, obj, classType, property, atRoot);
                     return;
                 }
                 if (SpcfXmlBinderUtilities.IsCollection(classType))
