@@ -155,7 +155,7 @@ namespace Intuit.Spc.Foundations.Portability.Reflect
 
         public SpcfClass[] Interfaces
         {
-            get { return Wrap(mType.GetInterfaces()); }
+            get { return Array.ConvertAll(mType.GetInterfaces(), CreateInstance); }
         }
 
         /// <summary>
@@ -163,16 +163,7 @@ namespace Intuit.Spc.Foundations.Portability.Reflect
         /// </summary>
         public SpcfMethod[] Methods
         {
-            get
-            {
-                MethodInfo[] methods = mType.GetMethods();
-                SpcfMethod[] result = new SpcfMethod[methods.Length];
-                for (int i = 0; i < methods.Length; i++)
-                {
-                    result[i] = new SpcfMethod(methods[i]);
-                }
-                return result;
-            }
+            get { return Array.ConvertAll(mType.GetMethods(), method => new SpcfMethod(method)); }
         }
 
         /// <summary>
@@ -180,13 +171,7 @@ namespace Intuit.Spc.Foundations.Portability.Reflect
         /// </summary>
         public SpcfProperty[] GetProperties(bool inherited)
         {
-            PropertyInfo[] properties = mType.GetProperties(Flags(inherited));
-            SpcfProperty[] result = new SpcfProperty[properties.Length];
-            for (int i = 0; i < properties.Length; i++)
-            {
-                result[i] = new SpcfProperty(properties[i]);
-            }
-            return result;
+            return Array.ConvertAll(mType.GetProperties(Flags(inherited)), property => new SpcfProperty(property));
         }
 
         /// <summary>
@@ -328,16 +313,6 @@ namespace Intuit.Spc.Foundations.Portability.Reflect
         private static bool IsPrivate(MethodInfo accessor)
         {
             return accessor != null && accessor.IsPrivate;
-        }
-
-        private static SpcfClass[] Wrap(Type[] types)
-        {
-            SpcfClass[] result = new SpcfClass[types.Length];
-            for (int i = 0; i < types.Length; i++)
-            {
-                result[i] = new SpcfClass(types[i]);
-            }
-            return result;
         }
     }
 }

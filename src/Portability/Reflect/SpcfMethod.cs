@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 
 namespace Intuit.Spc.Foundations.Portability.Reflect
@@ -31,16 +32,7 @@ namespace Intuit.Spc.Foundations.Portability.Reflect
 
         public SpcfClass[] ParameterTypes
         {
-            get
-            {
-                ParameterInfo[] parameters = mMethod.GetParameters();
-                SpcfClass[] result = new SpcfClass[parameters.Length];
-                for (int i = 0; i < parameters.Length; i++)
-                {
-                    result[i] = SpcfClass.CreateInstance(parameters[i].ParameterType);
-                }
-                return result;
-            }
+            get { return Array.ConvertAll(mMethod.GetParameters(), parameter => SpcfClass.CreateInstance(parameter.ParameterType)); }
         }
     }
 }
