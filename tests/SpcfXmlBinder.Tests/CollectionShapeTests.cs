@@ -59,6 +59,9 @@ namespace BinderTests
 
             SpcfHashMap<string, Address> map = RoundTrip(Make.Map("k", new Address { Street = "M" }), withClass);
             Assert.Equal("M", map.GetItem("k").Street);
+
+            Binder().Serialize(Writer(), new System.Collections.Generic.List<string>());
+            Assert.Equal("<List_0x60_1/>", Xml());
         }
     }
 }

@@ -62,13 +62,14 @@ namespace BinderTests
             Arrays arrays = new Arrays
             {
                 Numbers = new[] { 3, 5 },
-                Addresses = new[] { new Address { Street = "A", Number = 1 }, new Address { Street = "B", Number = 2 } },
-                Shapes = new Shape[] { new Circle { Radius = 1 }, new Square { Side = 4 } }
+                Addresses = new[] { new Address { Street = "A", Number = 1 }, null, new Address { Street = "B", Number = 2 } },
+                Shapes = new Shape[] { new Circle { Radius = 1 }, null, new Square { Side = 4 } }
             };
 
             Arrays back = RoundTrip(arrays, withClass);
 
             Assert.Equal(new[] { 3, 5 }, back.Numbers);
+            Assert.Equal((2, 2), (back.Addresses.Length, back.Shapes.Length));
             Assert.Equal(new[] { "A", "B" }, new[] { back.Addresses[0].Street, back.Addresses[1].Street });
             Assert.Equal(2, back.Addresses[1].Number);
             Assert.Equal(1, Assert.IsType<Circle>(back.Shapes[0]).Radius);

@@ -48,7 +48,7 @@ namespace BinderTests
 
             public string Resolve(object o)
             {
-                return null;
+                return ReferenceEquals(o, List.GetItem(0)) ? "/prices/0" : null;
             }
 
             public object Resolve(string xlink)
@@ -65,6 +65,10 @@ namespace BinderTests
         [Fact]
         public void LinkedTaggedListIsResolvedThroughTheLinkResolver()
         {
+            ListLinks written = new ListLinks();
+            Binder().Serialize(Writer(), new TaggedHolder { Prices = written.List }, written);
+            Assert.Matches(":Prices [^>]*><TaggedValue_0x60_1 [^>]*xlink:href=\"/prices/0\"/><", Xml());
+
             File.WriteAllText(Path, "<h:TaggedHolder xmlns:h=\"" + typeof(TaggedHolder).AssemblyQualifiedName + "\" xmlns:xlink=\"http://www.w3.org/1999/xlink\"><Prices xlink:href=\"/lists/prices\"/></h:TaggedHolder>");
             ListLinks links = new ListLinks();
 

@@ -578,13 +578,13 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				// created. The problem is that the side effect of passing a length
 				// of zero to the index getter when it is missing. This in turn ends up
 				// in an index out of bounds exception.
-				if (property.PropertyType.IsAbstract())
+				if (property != null && property.PropertyType.IsAbstract())
 				{
 					return;
 				}
 
 				// Here the collection is unmarshalled as an empty List of type ArrayList
-                writer.WriteStartElement(SpcfXmlBinderUtilitiesNT.EncodeName(property.Name));
+                writer.WriteStartElement(SpcfXmlBinderUtilitiesNT.EncodeName(elementName));
 				writer.WriteEndElement();
 				return;
             }
@@ -658,7 +658,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         /// <summary>
         /// Writes a tagged-list entry's properties straight into the list element, with no wrapper
         /// per entry; classType comes from the list's second type parameter, not from the entry's
-        /// runtime type.
+        /// runtime type. A linked entry is written as an element of its own that carries the link.
         /// </summary>
         private void SerializeTaggedValueListElement(SpcfXmlWriter writer, object o, 
 													 SpcfClass classType, 
@@ -666,7 +666,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         {
             SpcfClass[] localTypes = new SpcfClass[] { paramTypes[0] };
 			SpcfClass classTypeT = SpcfClass.CreateInstance(o);
-			if (!AddLink(writer, classTypeT, o, null, false))
+			if (!AddLink(writer, classTypeT, o, SpcfXmlBinderUtilitiesNT.EncodeName(classType.SimpleName), null, false))
 			{
 				object rep;
 
@@ -755,6 +755,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			{
 				for (int i = 0; i < arrayElementCount; i++)
 				{
+					// A null slot is left out, as a collection leaves out a null entry.
+					if (SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i) == null)
+					{
+						continue;
+					}
 					// An abstract element type cannot be built back, so each element carries its
 					// own type, as a collection element does.
 					if (entryType.IsAbstract())
