@@ -755,8 +755,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			{
 				for (int i = 0; i < arrayElementCount; i++)
 				{
+					object element = SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i);
 					// A null slot is left out, as a collection leaves out a null entry.
-					if (SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i) == null)
+					if (element == null)
 					{
 						continue;
 					}
@@ -764,11 +765,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 					// own type, as a collection element does.
 					if (entryType.IsAbstract())
 					{
-						SerializeCollectionElement(writer, SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i), entryType);
+						SerializeCollectionElement(writer, element, entryType);
 					}
 					else
 					{
-						SerializeImpl(writer, SpcfXmlBinderUtilitiesNT.GetFixedArrayElementAt(o, i), 
+						SerializeImpl(writer, element, 
 							entryType, property, false);
 					}
 				}
