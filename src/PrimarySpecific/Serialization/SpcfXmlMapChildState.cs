@@ -121,7 +121,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				mMapType.SpcfTypeParameters = new SpcfClass[] {this.mKeyTypeParameterType,
 					this.mValueTypeParameterType};
 				map = SpcfXmlBinderUtilities.CreateObject(mMapType);
-				((Intuit.Spc.Foundations.Portability.Collections.ISpcfParameterizedType)map).TypeParams = mMapType.SpcfTypeParameters;
+				((ISpcfParameterizedType)map).TypeParams = mMapType.SpcfTypeParameters;
 				SpcfXmlBinderUtilitiesNT.AddItemsToMap(map, ListOfPairs,
 						this.mKeyTypeParameterType,	this.mValueTypeParameterType);
 			}

@@ -134,7 +134,7 @@ public abstract class SpcfXmlNodeState : ISpcfXmlNodeState {
         throw new SpcfXmlBinderException("Link found: " + LinkHref + ", but no ISpcfLinkResolver provided for: " + qName);
       }
       try {
-        retVal = resolver.Resolve(LinkHref, (ISpcfObjectResolver) mContext.ObjectResolver);
+        retVal = resolver.Resolve(LinkHref, mContext.ObjectResolver);
         // When an identity reference was set, the resolved object is registered under it so later
         // references to that identity get the same instance.
         if( mIdentityRef != null) {
@@ -314,7 +314,7 @@ public class SpcfXmlTaggedListBaseChildState : SpcfXmlNodeState {
       SpcfXmlBinderResolve retVal = null;
       if(xmlBinderResolveAnno != null)
       {
-        retVal = (SpcfXmlBinderResolve)(object)xmlBinderResolveAnno.EncapsulatedAnnotation;
+        retVal = (SpcfXmlBinderResolve)xmlBinderResolveAnno.EncapsulatedAnnotation;
       }
       return retVal;
     }

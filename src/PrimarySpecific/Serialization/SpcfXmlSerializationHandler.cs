@@ -44,7 +44,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			mLinkResolver    = linkResolver;
 			mLinkRoot        = linkRoot;
 			mNamespaceResolver = namespaceResolver;
-			SerializeImpl(writer, obj, SpcfClass.CreateInstance(obj.GetType()), (SpcfProperty)null, true);
+			SerializeImpl(writer, obj, SpcfClass.CreateInstance(obj.GetType()), null, true);
 			// Set only after the whole graph is written, so identity tracking in the resolver sees
 			// every object of the first pass before this flag changes.
 			mDefaultResolver.FirstPassCompleted = true;
@@ -57,7 +57,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			// so links can still be written if the other overload ran first.
 			mDefaultResolver.ClientResolver = resolver;
 			mNamespaceResolver = namespaceResolver;
-            SerializeImpl(writer, obj, SpcfClass.CreateInstance(obj.GetType()), (SpcfProperty)null, true);
+            SerializeImpl(writer, obj, SpcfClass.CreateInstance(obj.GetType()), null, true);
 			mDefaultResolver.FirstPassCompleted = true;
         }
 
@@ -209,7 +209,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                 return;
 
 			SpcfMethod getMethod = property.GetGetMethod(true);
-			object value = getMethod.Invoke(obj, (object[]) null);
+			object value = getMethod.Invoke(obj, null);
 
 			if (value != null)
 			{
@@ -309,7 +309,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                 return;
 
             SpcfMethod getMethod = property.GetGetMethod(true);
-            object value = getMethod.Invoke(obj, (object[])null);
+            object value = getMethod.Invoke(obj, null);
 
             if (value != null)
             {
