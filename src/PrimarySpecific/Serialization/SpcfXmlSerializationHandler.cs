@@ -136,7 +136,6 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
             // A select number of Hibernate objects sometimes get serialized.
             if (obj != null)
             {
-                rep = null;
                 rep = GetProxyImplementation(obj);
                 if (rep != null) obj = rep;
             }
@@ -464,10 +463,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
 		private void SerializeCollectionElement(SpcfXmlWriter writer, object o, SpcfClass classType)
         {            
-            bool isPrimitive = false;
-            string primitiveName = null;
-            isPrimitive = SpcfXmlBinderUtilities.IsPrimitive(classType);
-            primitiveName = (isPrimitive ? SpcfXmlBinderUtilities.GetPrimitiveName(classType) : null);
+            bool isPrimitive = SpcfXmlBinderUtilities.IsPrimitive(classType);
+            string primitiveName = (isPrimitive ? SpcfXmlBinderUtilities.GetPrimitiveName(classType) : null);
             
             if (isPrimitive)
             {
@@ -673,7 +670,6 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				// A select number of Hibernate objects sometimes get serialized.
 				if (o != null)
 				{
-					rep = null;
 					rep = GetProxyImplementation(o);
 					if (rep != null) o = rep;
 				}
