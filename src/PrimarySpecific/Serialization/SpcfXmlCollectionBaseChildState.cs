@@ -8,20 +8,20 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
     public abstract class SpcfXmlCollectionBaseChildState : SpcfXmlNodeState
     {
         private SpcfArrayList<object> mListOfObjects;
-        private SpcfProperty mPropertyType;
+        private SpcfProperty mProperty;
 
         public SpcfXmlCollectionBaseChildState(
             string name,
             object obj,
             SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
-            SpcfProperty propertyType,
+            SpcfProperty property,
             string parentUri,
             string parentQName,
             SpcfList<SpcfXmlAttribute> parentAttributes) :
             base(name, obj, parent, context, parentUri, parentQName, parentAttributes)
         {
-            mPropertyType = propertyType;
+            mProperty = property;
             mListOfObjects = SpcfArrayList<object>.CreateInstance<object>();
         }
 
@@ -37,19 +37,19 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         {
             get
             {
-                SpcfAnnotation theAnnot = mPropertyType.GetAnnotation(typeof(SpcfXmlBinderResolve));
-                SpcfXmlBinderResolve a = null;
-                if (theAnnot != null)
-                    a = (SpcfXmlBinderResolve)theAnnot.EncapsulatedAnnotation;
+                SpcfAnnotation annotation = mProperty.GetAnnotation(typeof(SpcfXmlBinderResolve));
+                SpcfXmlBinderResolve binderResolveAnnotationInstance = null;
+                if (annotation != null)
+                    binderResolveAnnotationInstance = (SpcfXmlBinderResolve)annotation.EncapsulatedAnnotation;
 
-                return a;
+                return binderResolveAnnotationInstance;
             }
         }
         protected virtual SpcfProperty Property
         {
             get
             {
-                return mPropertyType;
+                return mProperty;
             }
         }
         protected virtual SpcfArrayList<object> ListOfObjects

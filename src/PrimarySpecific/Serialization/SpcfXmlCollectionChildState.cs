@@ -18,7 +18,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
             object obj,
             SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
-            SpcfProperty propertyType,
+            SpcfProperty property,
             string parentUri,
             string parentQName,
             SpcfList<SpcfXmlAttribute> parentAttributes,
@@ -27,7 +27,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				 obj,
 				 parent,
 				 context,
-				 propertyType,
+				 property,
 				 parentUri,
 				 parentQName,
 				 parentAttributes)

@@ -15,10 +15,10 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		public SpcfXmlFixedArrayChildState(string name, object obj,
 																	 SpcfXmlNodeState parent,
                                            ISpcfDeserializeContext context,
-                                           SpcfProperty propertyType,
+                                           SpcfProperty property,
                                            string parentUri, string parentQName,
                                            SpcfList<SpcfXmlAttribute> parentAttributes) :
-            base(name, obj, parent, context, propertyType,
+            base(name, obj, parent, context, property,
             parentUri, parentQName, parentAttributes)
         {
 		}

@@ -11,15 +11,15 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 	public class SpcfXmlMapBaseChildState : SpcfXmlNodeState
 	{
 		private SpcfArrayList<SpcfPair<object, object>> mListOfPairs;
-        private SpcfProperty mPropertyType;
+        private SpcfProperty mProperty;
 
 		public SpcfXmlMapBaseChildState(string name, object obj, SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
-            SpcfProperty propertyType, string parentUri, string parentQName,
+            SpcfProperty property, string parentUri, string parentQName,
             SpcfList<SpcfXmlAttribute> parentAttributes) :
             base(name, obj, parent, context, parentUri, parentQName, parentAttributes)
         {
-            mPropertyType = propertyType;
+            mProperty = property;
 			mListOfPairs = SpcfArrayList<object>.CreateInstance<SpcfPair<object, object>>();
 		}
 
@@ -35,7 +35,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         protected virtual SpcfXmlBinderResolve XmlBinderResolveAnnotation
         {
             get {
-                SpcfAnnotation annotation = mPropertyType.GetAnnotation(typeof(SpcfXmlBinderResolve));
+                SpcfAnnotation annotation = mProperty.GetAnnotation(typeof(SpcfXmlBinderResolve));
                 SpcfXmlBinderResolve binderResolveAnnotationInstance = null;
                 if(annotation != null) {
                     binderResolveAnnotationInstance = (SpcfXmlBinderResolve)annotation.EncapsulatedAnnotation;
@@ -46,7 +46,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         protected virtual SpcfProperty Property
         {
             get {
-                return mPropertyType;
+                return mProperty;
             }
         }
         protected virtual SpcfArrayList<SpcfPair<object,object>> ListOfPairs

@@ -26,9 +26,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		/// </summary>
 		public SpcfXmlMapChildState(string name, object obj, SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
-            SpcfProperty propertyType, string parentUri, string parentQName,
+            SpcfProperty property, string parentUri, string parentQName,
             SpcfList<SpcfXmlAttribute> parentAttributes, bool rootNode) :
-            base(name, obj, parent, context, propertyType, parentUri, parentQName,
+            base(name, obj, parent, context, property, parentUri, parentQName,
             parentAttributes)
         {
             mRootNode = rootNode;

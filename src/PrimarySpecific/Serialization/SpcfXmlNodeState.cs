@@ -290,12 +290,12 @@ public class SpcfXmlTaggedListBaseChildState : SpcfXmlNodeState {
     object            obj,
     SpcfXmlNodeState  parent,
     ISpcfDeserializeContext context,
-    SpcfProperty      propertyType,
+    SpcfProperty      property,
     string              parentUri,
     string            parentQName,
     SpcfList<SpcfXmlAttribute> parentAttributes)
     : base(name, obj, parent, context, parentUri, parentQName, parentAttributes) {
-      mPropertyType = propertyType;
+      mProperty = property;
       mListOfObjects = SpcfArrayList<object>.CreateInstance<SubstituteTaggedValueRepresentation>();
   }
 
@@ -309,7 +309,7 @@ public class SpcfXmlTaggedListBaseChildState : SpcfXmlNodeState {
   /// @deprecated Don't use the getter/setter methods, use field naming conventions instead.            
   protected virtual SpcfXmlBinderResolve XmlBinderResolveAnnotation {
     get {
-      SpcfAnnotation xmlBinderResolveAnno = mPropertyType.GetAnnotation(typeof(SpcfXmlBinderResolve));
+      SpcfAnnotation xmlBinderResolveAnno = mProperty.GetAnnotation(typeof(SpcfXmlBinderResolve));
 
       SpcfXmlBinderResolve retVal = null;
       if(xmlBinderResolveAnno != null)
@@ -322,7 +322,7 @@ public class SpcfXmlTaggedListBaseChildState : SpcfXmlNodeState {
 
   /// @deprecated Don't use the getter/setter methods, use field naming conventions instead.            
   protected virtual SpcfProperty Property {
-    get { return mPropertyType; }
+    get { return mProperty; }
   }
 
   /// @deprecated Don't use the getter/setter methods, use field naming conventions instead.            
@@ -331,7 +331,7 @@ public class SpcfXmlTaggedListBaseChildState : SpcfXmlNodeState {
   }
 
   private SpcfArrayList<SubstituteTaggedValueRepresentation> mListOfObjects;
-  private SpcfProperty mPropertyType;
+  private SpcfProperty mProperty;
 }
 
 /// @endcond
@@ -345,13 +345,13 @@ public class SpcfXmlTaggedListChildState : SpcfXmlTaggedListBaseChildState {
     , object obj
     , SpcfXmlNodeState parent
     , ISpcfDeserializeContext context
-    , SpcfProperty propertyType
+    , SpcfProperty property
     , string parentUri
     , string parentQName
     , SpcfList<SpcfXmlAttribute> parentAttributes
     , bool rootNode)
 
-    : base(name, obj, parent, context, propertyType, parentUri, parentQName, parentAttributes) {
+    : base(name, obj, parent, context, property, parentUri, parentQName, parentAttributes) {
       mRootNode = rootNode;
 
       //Strong assumption that we will have something of the form: AssociationList<String, TaggedValue<String,String>> or AssociationList<String,TaggedValue<String, CustomInvoice>>

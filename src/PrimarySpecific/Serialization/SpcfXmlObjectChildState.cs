@@ -14,24 +14,24 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
     /// </summary>
     public class SpcfXmlObjectChildState : SpcfXmlObjectNodeState
     {
-        private SpcfProperty mPropertyType;
+        private SpcfProperty mProperty;
 
         private bool usedExistingObject = false;
 
         public SpcfXmlObjectChildState(string name, object obj, SpcfXmlNodeState parent,
             ISpcfDeserializeContext context,
-            SpcfProperty propertyType, string parentUri, string parentQName,
+            SpcfProperty property, string parentUri, string parentQName,
             SpcfList<SpcfXmlAttribute> parentAttributes) :
-            base(name, obj, propertyType.PropertyType, parent, context, parentUri,
+            base(name, obj, property.PropertyType, parent, context, parentUri,
             parentQName, parentAttributes)
         {
-            this.mPropertyType = propertyType;
+            this.mProperty = property;
             // A linked element neither builds nor reuses an object here; ResolveHref supplies it
             // at HandleEnd.
             if (!HasLinkHref())
             {
                 SpcfAnnotation annotation =
-                    propertyType.GetAnnotation(typeof(SpcfXmlBinderResolve));
+                    property.GetAnnotation(typeof(SpcfXmlBinderResolve));
                 SpcfXmlBinderResolve binderResolveAnnotationInstance = null;
                 if (annotation != null)
                 {
@@ -120,7 +120,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         private void SetExistingPropertyObject(object o, string uri, string name, string qName)
         {
             try {
-                mPropertyType.SetValue(Parent.Object, o);
+                mProperty.SetValue(Parent.Object, o);
             }
             catch(System.Exception e) {
                 string parentClassName = "[null]";
@@ -135,7 +135,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                 }
                 throw new SpcfXmlBinderException(
                     "Failed to set value for XML element [uri: " + uri + " name: " + name + " qName: " +
-                    qName + "] for: " + parentClassName + "." + mPropertyType.Name + "= " +
+                    qName + "] for: " + parentClassName + "." + mProperty.Name + "= " +
                      xmlObjectClassName, e);
             }
         }
@@ -146,7 +146,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
             {
                 object existingPropertyObject = null;
                 try {
-                    existingPropertyObject = mPropertyType.GetValue(Parent.Object, null);
+                    existingPropertyObject = mProperty.GetValue(Parent.Object, null);
                 }
                 catch(System.Exception e) {
                     string parentClassName = "[null]";
@@ -163,7 +163,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                     }
                     throw new SpcfXmlBinderException(
                         "Exception throw attempting to check property for an existing value for: " + parentClassName + "." +
-                        mPropertyType.Name + "= " + xmlObjectClassName, e);
+                        mProperty.Name + "= " + xmlObjectClassName, e);
                 }
                 return existingPropertyObject;
             }

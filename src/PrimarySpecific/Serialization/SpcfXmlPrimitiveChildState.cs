@@ -7,13 +7,13 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 {	
 	public class SpcfXmlPrimitiveChildState : SpcfXmlNodeState
 	{
-		private SpcfProperty mPropertyType;
+		private SpcfProperty mProperty;
 		public SpcfXmlPrimitiveChildState(string name, object obj, SpcfXmlNodeState parent, ISpcfDeserializeContext context, 
-			SpcfProperty propertyType, string parentUri, string parentQName, 
+			SpcfProperty property, string parentUri, string parentQName, 
 			Intuit.Spc.Foundations.Portability.Collections.SpcfList<SpcfXmlAttribute> parentAttributes)
 			: base(name, obj, parent, context, parentUri, parentQName, parentAttributes)
 		{
-			mPropertyType = propertyType;
+			mProperty = property;
         }
 
         public override void HandleContent(string content)
@@ -22,14 +22,14 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			{
 				// The element's whole text is converted to the property's declared type before
 				// being assigned to the owning object.
-				this.mPropertyType.SetValue(this.Object, SpcfXmlConvert.ConvertStringTo(this.mPropertyType.PropertyType, content));
+				this.mProperty.SetValue(this.Object, SpcfXmlConvert.ConvertStringTo(this.mProperty.PropertyType, content));
 			}
 			catch(Exception e)
 			{
 				// Any conversion or assignment failure is rethrown as a binder exception that
 				// names the element, the raw text, the target type and the owning object's type,
 				// with the original exception kept as the inner one.
-				throw new SpcfXmlBinderException("Failed to set: " + this.Name + " value: " + content + " type: " + this.mPropertyType.PropertyType.FullName + " object: " + SpcfClass.CreateInstance(this.Object).FullName, e);
+				throw new SpcfXmlBinderException("Failed to set: " + this.Name + " value: " + content + " type: " + this.mProperty.PropertyType.FullName + " object: " + SpcfClass.CreateInstance(this.Object).FullName, e);
 			}
         }
 
