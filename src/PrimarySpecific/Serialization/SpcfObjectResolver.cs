@@ -24,9 +24,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 	  private ISpcfResolver mClientResolver;
 
 	  /// <summary>
-	  /// mIgnoreUnusedObjectIdenties
+	  /// Set once the first pass is complete: only objects it met more than once then get an identity
 	  /// </summary>
-	  private bool mIgnoreUnusedObjectIdenties;
+	  private bool mIgnoreUnusedObjectIdentities;
 
 	  /// <summary>
 	  /// mObjectIdentityTable
@@ -96,7 +96,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		}
 
 		// Look in used objects
-		if (mIgnoreUnusedObjectIdenties)
+		if (mIgnoreUnusedObjectIdentities)
 		{
 		  if (mUsedObjectIdentitiesTable.ContainsKey(o))
 		  {
@@ -228,7 +228,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		  set
 		  {
 			mObjectIdentityTable = SpcfHashMap<Object, object>.CreateInstance<string, Object	 >();
-			mIgnoreUnusedObjectIdenties = value;
+			mIgnoreUnusedObjectIdentities = value;
 		  }
 	  }
 

@@ -135,7 +135,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 		public override void Serialize(SpcfXmlWriter writer, Object obj, 
 		                               ISpcfResolver resolver, 
 		                               ISpcfXmlNamespaceResolver namespaceResolver, 
-		                               bool cleanObjRefID)
+		                               bool cleanObjRefId)
 		{
 			SpcfParamValidator.CheckIsNotNull(writer, "writer");
 			SpcfParamValidator.CheckIsNotNull (obj, "obj");
@@ -152,7 +152,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 				// injector is reset, so the pass that reaches the caller's writer starts from
 				// injector state already shaped by one full run; without the reset, the second
 				// pass would see injected data consumed or recorded by the first.
-				if (cleanObjRefID)
+				if (cleanObjRefId)
 				{
 					SpcfStringBuilder sb = SpcfStringBuilder.CreateInstance();
 					SpcfXmlWriter tmpSpcfXmlWriter = SpcfXmlWriter.CreateInstance(sb);

@@ -502,7 +502,7 @@ public class SpcfXmlTaggedListChildState : SpcfXmlTaggedListBaseChildState {
         mTaggedValue.Default = (bool)value;
         mCurrentPropertyCount ++;
       }else {
-        mTaggedValue.AddSubclassedProptery(mCurrentElementName, value);
+        mTaggedValue.AddSubclassedProperty(mCurrentElementName, value);
         mCurrentPropertyCount ++;
       }
       // An entry is appended only once exactly the expected number of fields has been seen; with a
@@ -544,7 +544,7 @@ public class SubstituteTaggedValueRepresentation {
   }
 
   /// <summary/>
-  public virtual void AddSubclassedProptery(string name, object obj) {
+  public virtual void AddSubclassedProperty(string name, object obj) {
     // Uses Add, so storing the same element name twice in one entry follows that map's rule for
     // duplicate keys.
     subclassedPropertyMap.Add(name, obj);

@@ -382,13 +382,13 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         /// type's full name. The result must not be null, because its Uri and Prefix are read.
         /// </summary>
         private void WriteStartElementWithNamespaceTypeInfo(SpcfXmlWriter writer, SpcfClass classType, 
-																SpcfClass[] genericParmeters, string elementName, 
+																SpcfClass[] genericParameters, string elementName, 
 															    bool atRoot)
 		{               
 			SpcfXmlNamespace ns = null;
 			try
 			{
-				ns = mNamespaceResolver.Resolve(classType, genericParmeters);
+				ns = mNamespaceResolver.Resolve(classType, genericParameters);
 			}
 			catch (Exception e)
 			{
