@@ -192,13 +192,13 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 			try
 			{
 				SpcfClass taggedListClassType = SpcfClass.CreateInstance(taggedListObject.GetType());
-				SpcfMethod addMethodTypedNot = null;
+				SpcfMethod addMethodUntyped = null;
 				SpcfMethod[] listMethods = taggedListClassType.Methods;
 				foreach (SpcfMethod listMethod in listMethods)
 				{
 					if (listMethod.Name.Equals("Add") && listMethod.ParameterTypes.Length == 1)
 					{
-						addMethodTypedNot = listMethod;
+						addMethodUntyped = listMethod;
 					}
 				}
 				SpcfMethod setValueMethod = null;
@@ -264,7 +264,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 						}
 
 						parameters[0] = currentTaggedValue;
-						addMethodTypedNot.Invoke(taggedListObject, parameters);
+						addMethodUntyped.Invoke(taggedListObject, parameters);
 					}
 				}
 				catch (SpcfIllegalArgumentException ex)

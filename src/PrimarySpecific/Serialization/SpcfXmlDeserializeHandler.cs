@@ -15,7 +15,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         {
             get
             {
-                return mContext.Peek();
+                return mStates.Peek();
             }
         }
 
@@ -119,7 +119,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
             // After parsing, the top state must be an SpcfXmlEndState. Any other state left there
             // makes this cast throw InvalidCastException, which is not wrapped as a binding error.
-            SpcfXmlEndState state = (SpcfXmlEndState)mContext.Pop();
+            SpcfXmlEndState state = (SpcfXmlEndState)mStates.Pop();
 
             return state.Object;
         }
@@ -128,16 +128,16 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         /// One stack serves every Deserialize call on this instance. Each call pushes a new begin
         /// state and pops only the top state at the end.
         /// </summary>
-        private SpcfStack<SpcfXmlNodeState> mContext = SpcfStack<SpcfXmlNodeState>.CreateInstance<SpcfXmlNodeState>();
+        private SpcfStack<SpcfXmlNodeState> mStates = SpcfStack<SpcfXmlNodeState>.CreateInstance<SpcfXmlNodeState>();
 
         public virtual void PushState(SpcfXmlNodeState state)
         {
-            mContext.Push(state);
+            mStates.Push(state);
         }
 
         public virtual SpcfXmlNodeState PopState()
         {
-            return mContext.Pop();
+            return mStates.Pop();
         }
 
         public virtual void StartDocument()
@@ -151,17 +151,17 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
         public virtual void StartElement(string uri, string name, string qName, SpcfList<SpcfXmlAttribute> attributes)
         {
             // The uri and local name are decoded before dispatch, while qName is passed unchanged.
-            mContext.Peek().HandleBegin(SpcfXmlBinderUtilitiesNT.DecodeName(uri), SpcfXmlBinderUtilitiesNT.DecodeName(name), qName, attributes);
+            mStates.Peek().HandleBegin(SpcfXmlBinderUtilitiesNT.DecodeName(uri), SpcfXmlBinderUtilitiesNT.DecodeName(name), qName, attributes);
         }
 
         public virtual void EndElement(string uri, string name, string qName)
         {
-            mContext.Peek().HandleEnd(SpcfXmlBinderUtilitiesNT.DecodeName(uri), SpcfXmlBinderUtilitiesNT.DecodeName(name), qName);
+            mStates.Peek().HandleEnd(SpcfXmlBinderUtilitiesNT.DecodeName(uri), SpcfXmlBinderUtilitiesNT.DecodeName(name), qName);
         }
 
         public virtual void ElementValue(string val)
         {
-            mContext.Peek().HandleContent(SpcfXmlConvert.DecodeString(val));
+            mStates.Peek().HandleContent(SpcfXmlConvert.DecodeString(val));
         }
 
         public virtual void ProcessingInstruction(string target, string data)

@@ -477,24 +477,24 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
                 // The declared type can be more general than the actual type of the object
                 // as is the case when the Set or List holds Integer. In this case, the
                 // dynamic type contains the needed info.
-				SpcfClass classTypeT = SpcfClass.CreateInstance(o);
+				SpcfClass dynamicType = SpcfClass.CreateInstance(o);
                 // A plain element name is enough only when the runtime type matches a concrete
                 // declared type; otherwise the element is named after the runtime type with its
                 // namespace, so the reader gets the actual type.
-                if (!classType.IsAbstract() && classTypeT.Equals(classType))
+                if (!classType.IsAbstract() && dynamicType.Equals(classType))
                 {
-                    classTypeT = classType;
+                    dynamicType = classType;
                     writer.WriteStartElement(SpcfXmlBinderUtilitiesNT.EncodeName(classType.SimpleName));
                 }
                 else
                 {
-                    WriteStartElementWithNamespaceTypeInfo(writer, classTypeT, false);
+                    WriteStartElementWithNamespaceTypeInfo(writer, dynamicType, false);
                 }
 
-                if (!AddLink(writer, classTypeT, o, null, false) &&
-					!AlreadySerialized(writer, o, classTypeT, null))
+                if (!AddLink(writer, dynamicType, o, null, false) &&
+					!AlreadySerialized(writer, o, dynamicType, null))
                 {
-					SerializeImpl(writer, o, classTypeT, false);
+					SerializeImpl(writer, o, dynamicType, false);
                 }
 
 				writer.WriteEndElement();
@@ -662,8 +662,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 													 SpcfClass[] paramTypes)
         {
             SpcfClass[] localTypes = new SpcfClass[] { paramTypes[0] };
-			SpcfClass classTypeT = SpcfClass.CreateInstance(o);
-			if (!AddLink(writer, classTypeT, o, SpcfXmlBinderUtilitiesNT.EncodeName(classType.SimpleName), null, false))
+			SpcfClass dynamicType = SpcfClass.CreateInstance(o);
+			if (!AddLink(writer, dynamicType, o, SpcfXmlBinderUtilitiesNT.EncodeName(classType.SimpleName), null, false))
 			{
 				object rep;
 
