@@ -2,7 +2,7 @@ using Xunit;
 
 namespace BinderTests
 {
-    public class FirstRoundTripTest : BinderTestBase
+    public class RoundTripTest : BinderTestBase
     {
         [Fact]
         public void ObjectWithPrimitivesAndNestedObjectComesBackFieldByField()
