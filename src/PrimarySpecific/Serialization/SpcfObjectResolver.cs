@@ -31,7 +31,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 	  /// <summary>
 	  /// mObjectIdentityTable
 	  /// </summary>
-	  private SpcfHashMap<String, object> mObjectIdentityTable = SpcfHashMap<Object, object>.CreateInstance<string, Object	 >();
+	  private SpcfHashMap<String, object> mObjectIdentityTable = SpcfHashMap<Object, object>.CreateInstance<string, Object>();
 
 	  /// <summary>
 	  /// mUsedObjectIdentitiesTable
@@ -227,7 +227,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 	  {
 		  set
 		  {
-			mObjectIdentityTable = SpcfHashMap<Object, object>.CreateInstance<string, Object	 >();
+			mObjectIdentityTable = SpcfHashMap<Object, object>.CreateInstance<string, Object>();
 			mIgnoreUnusedObjectIdentities = value;
 		  }
 	  }
