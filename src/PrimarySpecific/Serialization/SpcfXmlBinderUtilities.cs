@@ -144,7 +144,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Serialization
 
 			// A map is a collection with exactly two type parameters that is not a tagged list; a
 			// null TypeParameters array counts as not a map.
-			return IsCollection(classType) && hasTwoTypeParams != false && !IsTaggedList(classType);
+			return IsCollection(classType) && hasTwoTypeParams && !IsTaggedList(classType);
 		}
 
 		/// <summary>
